@@ -1,0 +1,10 @@
+namespace LORDELIN.Shared.Logging
+{
+    public enum TracingLevel
+    {
+        DEBUG,
+        INFO,
+        WARN,
+        ERROR
+    }
+}
