@@ -141,8 +141,10 @@ namespace LORDELIN.Shared
                                 filter = null;
                             }
 
+                            // HEIGHT and WIDTH are converted to scale below, so every pass converts its own copy
+                            var animationActions = currentPhaseSettings.AnimationActions.Select(a => new SourcePropertyAnimationConfiguration { PropertyName = a.PropertyName, StartValue = a.StartValue, Increment = a.Increment }).ToList();
                             // set starting values
-                            foreach (var animationAction in currentPhaseSettings.AnimationActions)
+                            foreach (var animationAction in animationActions)
                             {
                                 if (animationAction.PropertyName == AnimationProperties.HEIGHT ||
                                     animationAction.PropertyName == AnimationProperties.WIDTH)
@@ -184,7 +186,7 @@ namespace LORDELIN.Shared
                             {
                                 counter++;
 
-                                foreach (var animation in currentPhaseSettings.AnimationActions)
+                                foreach (var animation in animationActions)
                                 {
                                     if (IsFilterProperty(animation.PropertyName))
                                     {
@@ -577,7 +579,7 @@ namespace LORDELIN.Shared
             SetPropertyInitialValue(sourceSettings, AnimationProperties.CROP_TOP, 0);
             SetPropertyInitialValue(sourceSettings, AnimationProperties.CROP_RIGHT, 0);
             SetPropertyInitialValue(sourceSettings, AnimationProperties.ROTATION, 0);
-            SetPropertyInitialValue(sourceSettings, AnimationProperties.WIDTH, 0);
+            SetPropertyInitialValue(sourceSettings, AnimationProperties.WIDTH, 1);
         }
 
         /// <summary>

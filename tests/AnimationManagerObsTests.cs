@@ -52,13 +52,24 @@ namespace LORDELIN.Shared.Tests
         }
 
         [Fact]
-        public async Task HandleAnimation_MovesAVisibleSource()
+        public async Task HandleAnimation_MovesAVisibleSourceAndResetsItsWidth()
         {
             await AnimationManager.Instance.HandleAnimation(obs, Phase("Logo", 4, AnimationProperties.POSITION_X, 0, 100), 0);
 
             var transform = SceneItem("Logo")["transform"];
             Assert.Equal(100d, (double)transform["positionX"]);
+            // Resetting defaults gives the source its default width, not none.
+            Assert.Equal(1d, (double)transform["scaleX"]);
+            Assert.Equal(400d, (double)transform["width"]);
             Assert.True((bool)SceneItem("Logo")["enabled"]);
+        }
+
+        [Fact]
+        public async Task HandleAnimation_RepeatsAHeightAnimationTheSameWay()
+        {
+            await AnimationManager.Instance.HandleAnimation(obs, Phase("Logo", 2, AnimationProperties.HEIGHT, 200, 100), 1);
+
+            Assert.Equal(100d, (double)SceneItem("Logo")["transform"]["height"], 6);
         }
 
         [Fact]
