@@ -8,7 +8,6 @@ using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.IO;
 using System.Net.WebSockets;
-using System.Security.Cryptography;
 using System.Text;
 using System.Threading;
 using System.Threading.Tasks;
@@ -25,7 +24,8 @@ namespace OBSWebsocketDotNet
 
         /// <summary>
         /// Connects, identifies and returns once the server has answered Identify. Throws when it
-        /// cannot connect or the server refuses.
+        /// cannot connect or the server refuses. The password is not used: a server that asks for
+        /// one is refused.
         /// </summary>
         public void Connect(string url, string password)
         {
@@ -33,14 +33,11 @@ namespace OBSWebsocketDotNet
             socket.ConnectAsync(new Uri(url), CancellationToken.None).GetAwaiter().GetResult();
 
             var hello = ReceiveMessage().GetAwaiter().GetResult();
-            var identify = new JObject { ["rpcVersion"] = 1 };
-            var auth = hello["d"]["authentication"];
-            if (auth != null)
+            if (hello?["d"]?["authentication"] != null)
             {
-                var secret = Sha256Base64(password + auth["salt"]);
-                identify["authentication"] = Sha256Base64(secret + auth["challenge"]);
+                throw new NotSupportedException("OBS asks for a password; this replacement does not authenticate");
             }
-            SendMessage(new JObject { ["op"] = 1, ["d"] = identify }).GetAwaiter().GetResult();
+            SendMessage(new JObject { ["op"] = 1, ["d"] = new JObject { ["rpcVersion"] = 1 } }).GetAwaiter().GetResult();
 
             var identified = ReceiveMessage().GetAwaiter().GetResult();
             if (identified?["op"]?.Value<int>() != 2)
@@ -239,14 +236,6 @@ namespace OBSWebsocketDotNet
                 }
                 while (!result.EndOfMessage);
                 return JObject.Parse(Encoding.UTF8.GetString(message.ToArray()));
-            }
-        }
-
-        private static string Sha256Base64(string text)
-        {
-            using (var sha = SHA256.Create())
-            {
-                return Convert.ToBase64String(sha.ComputeHash(Encoding.UTF8.GetBytes(text)));
             }
         }
     }
