@@ -3,6 +3,7 @@ using OBSWebsocketDotNet;
 using OBSWebsocketDotNet.Types;
 using LORDELIN.Shared.Logging;
 using System;
+using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
@@ -40,7 +41,7 @@ namespace LORDELIN.Shared
 
         private readonly Dictionary<AnimationProperties, string> dictPropertyNameToJSONToken = new Dictionary<AnimationProperties, string>();
         private readonly Dictionary<AnimationProperties, string> dictPropertyNameDefaultValue = new Dictionary<AnimationProperties, string>();
-        private readonly Dictionary<string, int> dictSceneSourceItemId = new Dictionary<string, int>();
+        private readonly ConcurrentDictionary<string, int> dictSceneSourceItemId = new ConcurrentDictionary<string, int>();
 
         private AnimationManager()
         {
