@@ -166,7 +166,7 @@ namespace LORDELIN.Shared
                                         if (filter == null)
                                         {
                                             Logger.Instance.LogMessage(TracingLevel.ERROR, "CreateFilter failed - Filter is null!");
-                                            break;
+                                            return;
                                         }
                                     }
 
