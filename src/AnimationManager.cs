@@ -358,7 +358,7 @@ namespace LORDELIN.Shared
                         Logger.Instance.LogMessage(TracingLevel.WARN, $"Animation actions for AnimationPhase {animationPhaseCounter} are null - ignoring");
                         continue;
                     }
-                    if (!double.TryParse(userAnimationSettings.AnimationLength, out var totalAnimationLengthSeconds))
+                    if (!double.TryParse(userAnimationSettings.AnimationLength, out var totalAnimationLengthMS))
                     {
 
                         Logger.Instance.LogMessage(TracingLevel.WARN, $"Invalid value {userAnimationSettings.AnimationLength} for animation length on AnimationPhase {animationPhaseCounter} - skipping");
@@ -373,7 +373,7 @@ namespace LORDELIN.Shared
                     var phaseSettings = new SourcePropertyAnimation()
                     {
                         SourceName = userSettings.SourceName,
-                        SingleStepLengthMS = (int)Math.Floor((totalAnimationLengthSeconds / numberSteps)),
+                        SingleStepLengthMS = (int)Math.Floor((totalAnimationLengthMS / numberSteps)),
                         Steps = numberSteps,
                         HideSourceAtStart = userAnimationSettings.HideSourceAtStart,
                         HideSourceAtEnd = userAnimationSettings.HideSourceAtEnd,
