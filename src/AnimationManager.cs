@@ -340,7 +340,7 @@ namespace LORDELIN.Shared
                 return null;
             }
 
-            var expectedPhaseSettings = new List<SourcePropertyAnimation>();
+            var animationPhases = new List<SourcePropertyAnimation>();
 
             try
             {
@@ -385,17 +385,17 @@ namespace LORDELIN.Shared
 
                     foreach (var userAction in userAnimationSettings.AnimationActions)
                     {
-                        var apperAction = new SourcePropertyAnimationConfiguration()
+                        var animationAction = new SourcePropertyAnimationConfiguration()
                         {
                             PropertyName = userAction.PropertyName,
                             StartValue = userAction.StartValue,
                             Increment = ((userAction.EndValue - userAction.StartValue) / numberSteps)
                         };
 
-                        phaseSettings.AnimationActions.Add(apperAction);
+                        phaseSettings.AnimationActions.Add(animationAction);
                     }
 
-                    expectedPhaseSettings.Add(phaseSettings);
+                    animationPhases.Add(phaseSettings);
                 }
             }
             catch (Exception ex)
@@ -404,7 +404,7 @@ namespace LORDELIN.Shared
                 return null;
             }
 
-            return expectedPhaseSettings;
+            return animationPhases;
         }
 
         /// <summary>
@@ -758,11 +758,11 @@ namespace LORDELIN.Shared
             // user input is on a scale of 0 - 1. Convert to actual source values
             var initialValue = animationConfiguration.StartValue;
             var finalValue = (animationConfiguration.Increment * numberOfSteps) + animationConfiguration.StartValue;
-            var finalInitialValue = initialValue / sourceSize;
-            var finalFinalValue = finalValue / sourceSize;
+            var scaledInitialValue = initialValue / sourceSize;
+            var scaledFinalValue = finalValue / sourceSize;
 
-            animationConfiguration.StartValue = finalInitialValue;
-            animationConfiguration.Increment = (finalFinalValue - finalInitialValue) / numberOfSteps;
+            animationConfiguration.StartValue = scaledInitialValue;
+            animationConfiguration.Increment = (scaledFinalValue - scaledInitialValue) / numberOfSteps;
         }
 
         private void PopulateAnimationPropertiesDictionaries()
