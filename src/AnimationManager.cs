@@ -617,7 +617,7 @@ namespace LORDELIN.Shared
                 return;
             }
 
-            SetIntegerValue(sourceSettings, dictPropertyNameToJSONToken[propertyName], (int)initialValue);
+            SetIntegerValue(sourceSettings, dictPropertyNameToJSONToken[propertyName], initialValue);
         }
 
         private void ModifyJObjectToken(JObject obj, string tokenPath, double value)
