@@ -88,11 +88,11 @@ namespace LORDELIN.Shared
             {
 
                 // Get the Description attribute value for the member.
-                var _Attribs = memberInfo[0].GetCustomAttributes(typeof(System.ComponentModel.DescriptionAttribute), false) as object[];
-                if (_Attribs != null && _Attribs.Count() > 0)
+                var attributes = memberInfo[0].GetCustomAttributes(typeof(System.ComponentModel.DescriptionAttribute), false);
+                if (attributes != null && attributes.Count() > 0)
                 {
                     // return value of the description attribute.
-                    return ((System.ComponentModel.DescriptionAttribute)_Attribs.ElementAt(0)).Description;
+                    return ((System.ComponentModel.DescriptionAttribute)attributes.ElementAt(0)).Description;
                 }
             }
 
