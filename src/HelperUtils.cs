@@ -52,10 +52,10 @@ namespace LORDELIN.Shared
             {
                 var handle = GetForegroundWindow();
                 //get window class name
-                StringBuilder sb1 = new StringBuilder(256);
+                StringBuilder className = new StringBuilder(256);
                 // Class names longer than the 256-character buffer are cut short.
-                GetClassName(handle, sb1, sb1.Capacity);
-                Console.WriteLine(sb1.ToString());
+                GetClassName(handle, className, className.Capacity);
+                Console.WriteLine(className.ToString());
 
                 //get window name
                
@@ -65,7 +65,7 @@ namespace LORDELIN.Shared
                 // GetProcessById and MainModule can throw, e.g. when the process has exited or
                 // cannot be inspected. The catch turns this into a null result.
                 Process proc = Process.GetProcessById((int)processId);
-                return $"{GetWindowTitle(handle)}:{sb1}:{Path.GetFileName(proc.MainModule.FileName)}";
+                return $"{GetWindowTitle(handle)}:{className}:{Path.GetFileName(proc.MainModule.FileName)}";
             }
             catch (Exception ex)
             {
