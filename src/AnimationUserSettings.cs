@@ -40,14 +40,13 @@ namespace LORDELIN.Shared
         
         /// <summary>
         /// AnimationPhases starts as null, not empty, so callers must null-check it before adding
-        /// or iterating. Version "1.0" equals Constants.CURRENT_VERSION but is written out
-        /// separately, so changing one does not change the other.
+        /// or iterating.
         /// </summary>
         public static AnimationUserSettings CreateDefaultSettings()
 		{
             return new AnimationUserSettings()
             {
-                Version = "1.0",
+                Version = Constants.CURRENT_VERSION,
                 SourceName = string.Empty,
                 AnimationPhases = null,
                 SelectedPhase = string.Empty,
