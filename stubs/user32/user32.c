@@ -56,11 +56,11 @@ intptr_t GetForegroundWindow(void)
 /* CharSet.Unicode: the buffer holds UTF-16 code units; WM_CLASS is Latin-1. */
 int GetClassName(intptr_t window, uint16_t *buffer, int max_count)
 {
+    if (max_count <= 0)
+        return 0;
     Display *display = open_display();
     XClassHint hint = { NULL, NULL };
     int length = 0;
-    if (max_count <= 0)
-        return 0;
     if (display && window && XGetClassHint(display, (Window)window, &hint))
     {
         for (; hint.res_class[length] && length < max_count - 1; length++)
